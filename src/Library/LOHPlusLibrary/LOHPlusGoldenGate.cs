@@ -123,6 +123,36 @@ namespace LohPlus
             }
         }
 
+        // The normal is the reference; each channel of cond is fitted onto the same channel of normal over the called loci.
+        unsafe void GetNormCoef(double[,] normal, double[,] cond, int[] genotype, double[,] normal_coef, double[,] cond_coef)
+        {
+            int n = normal.GetLength(1);
+            double[] x = new double[n];
+            double[] y = new double[n];
+            double[] coef = new double[2];
+            for (int channel = 0; channel < 2; channel++)
+            {
+                int n_called = 0;
+                for (int i = 0; i < n; i++)
+                {
+                    if (genotype[i] == AA || genotype[i] == AB || genotype[i] == BB)
+                    {
+                        x[n_called] = cond[channel, i];
+                        y[n_called] = normal[channel, i];
+                        n_called++;
+                    }
+                }
+                fixed (double* x_ptr = &x[0], y_ptr = &y[0], coef_ptr = &coef[0])
+                {
+                    fit_line_irls(x_ptr, y_ptr, n_called, coef_ptr);
+                }
+                normal_coef[channel, 0] = 0;
+                normal_coef[channel, 1] = 1;
+                cond_coef[channel, 0] = coef[0];
+                cond_coef[channel, 1] = coef[1];
+            }
+        }
+
         public unsafe void SetVariationModel(double[,] normal, double[,] cond, int[] genotype)
         {
             double[,] normal_coef = new double[2, 2];
@@ -210,6 +240,7 @@ namespace LohPlus
             bw.Write(_var_bgnd);
             bw.Write(_coef_A);
             bw.Write(_coef_B);
+            bw.Write(_mad);
         }
 
         public void Read(BinaryReader br)
@@ -218,6 +249,27 @@ namespace LohPlus
             _var_bgnd = br.ReadDouble();
             _coef_A = br.ReadDouble();
             _coef_B = br.ReadDouble();
+            _mad = br.ReadDouble();
+        }
+
+        public unsafe void SetVariationModel(double[] normal, double[] cond)
+        {
+            int n = normal.Length;
+            double[] coef = new double[2];
+            double[] beta = new double[n];
+            fixed (double* normal_ptr = &normal[0], cond_ptr = &cond[0], coef_ptr = &coef[0])
+            {
+                fit_line_irls(cond_ptr, normal_ptr, n, coef_ptr);
+            }
+            _coef_A = coef[1];
+            _coef_B = coef[0];
+            xform(cond, _coef_A, _coef_B);
+            for (int i = 0; i < n; i++)
+                beta[i] = (cond[i] - normal[i]) / (cond[i] + normal[i]);
+            fixed (double* beta_ptr = &beta[0])
+            {
+                _mad = get_mad(beta_ptr, n);
+            }
         }
 
         public double GetLohRegionPvalue(double[] normal_sig, double[] cond_sig, int position, int nsnps)
@@ -241,7 +293,7 @@ namespace LohPlus
             {
                 if (selected[i]) n++;
             }
-            return fisher(n, nsnps - n, Nselected - n, selected.Length - Nselected - nsnps);
+            return fisher(n, nsnps - n, Nselected - n, selected.Length - Nselected - nsnps + n);
         }
 
         public double GetLohPvalue(double normal_sig, double cond_sig)
