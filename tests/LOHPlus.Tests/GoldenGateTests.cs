@@ -23,14 +23,14 @@ namespace LOHPlus.Tests
                 normal[0, i] = green * (1 + 0.02 * (random.NextDouble() - 0.5));
                 normal[1, i] = red * (1 + 0.02 * (random.NextDouble() - 0.5));
                 cond[0, i] = 1.5 * green * (1 + 0.02 * (random.NextDouble() - 0.5)) + 30;
-                cond[1, i] = 1.5 * red * (1 + 0.02 * (random.NextDouble() - 0.5)) + 30;
+                cond[1, i] = 0.6 * red * (1 + 0.02 * (random.NextDouble() - 0.5)) + 30;
             }
             LohPlusGoldenGate model = new LohPlusGoldenGate();
             model.SetVariationModel(normal, cond, genotype);
 
-            double[] normal_locus = { 1000, 1000 };
-            double unchanged = model.GetLohPvalue(normal_locus, new double[] { 1530, 1530 }, LohPlusGoldenGate.AB);
-            double lost = model.GetLohPvalue(normal_locus, new double[] { 1530, 50 }, LohPlusGoldenGate.AB);
+            double[] normal_locus = { 1000, 800 };
+            double unchanged = model.GetLohPvalue(normal_locus, new double[] { 1530, 510 }, LohPlusGoldenGate.AB);
+            double lost = model.GetLohPvalue(normal_locus, new double[] { 1530, 40 }, LohPlusGoldenGate.AB);
             Assert.InRange(unchanged, 0.05, 0.95);
             Assert.True(lost < 0.001 || lost > 0.999);
 
@@ -39,7 +39,7 @@ namespace LOHPlus.Tests
             stream.Position = 0;
             LohPlusGoldenGate read = new LohPlusGoldenGate();
             read.Read(new BinaryReader(stream));
-            Assert.Equal(unchanged, read.GetLohPvalue(normal_locus, new double[] { 1530, 1530 }, LohPlusGoldenGate.AB));
+            Assert.Equal(unchanged, read.GetLohPvalue(normal_locus, new double[] { 1530, 510 }, LohPlusGoldenGate.AB));
         }
     }
 }
