@@ -26,7 +26,6 @@ double unifavg(double p, int n)
 {
     double x = p * n, sum = 0, result;
     int k;
-    if (n <= 0) return p;
     if (x <= 0) return 0;
     if (x >= n) return 1;
     if (n > 20)
