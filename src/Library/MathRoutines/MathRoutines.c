@@ -124,6 +124,7 @@ void fit_line_irls(double* x, double* y, int n, double* coef)
     for (iter = 0; iter < 50; iter++)
     {
         double sw = 0, sx = 0, sy = 0, sxx = 0, sxy = 0, scale, a, b;
+        int converged;
         for (i = 0; i < n; i++)
         {
             sw += w[i]; sx += w[i] * x[i]; sy += w[i] * y[i];
@@ -132,12 +133,9 @@ void fit_line_irls(double* x, double* y, int n, double* coef)
         if (sw <= 0 || sw * sxx - sx * sx == 0) break;
         b = (sw * sxy - sx * sy) / (sw * sxx - sx * sx);
         a = (sy - b * sx) / sw;
-        if (iter > 0 && fabs(a - coef[0]) < 1e-10 * (1 + fabs(a)) && fabs(b - coef[1]) < 1e-10 * (1 + fabs(b)))
-        {
-            coef[0] = a; coef[1] = b;
-            break;
-        }
+        converged = iter > 0 && fabs(a - coef[0]) < 1e-10 * (1 + fabs(a)) && fabs(b - coef[1]) < 1e-10 * (1 + fabs(b));
         coef[0] = a; coef[1] = b;
+        if (converged) break;
         for (i = 0; i < n; i++)
             resid[i] = y[i] - a - b * x[i];
         scale = 4.685 * get_mad(resid, n);
