@@ -46,6 +46,8 @@ namespace LOHPlus.Tests
             Assert.All(scores, score => Assert.InRange(score, 0f, 100f));
             for (int i = 16; i <= 24; i++)
                 Assert.True(scores[i] > 0, $"SNP {i} in the homozygous stretch");
+            // SNP 15's window holds SNPs 10 to 20 alone: ten homozygous calls and the no-call
+            Assert.Equal(10 * Math.Log10(0.999 / 0.5), scores[15], 4);
             for (int i = 0; i < 4; i++)
                 Assert.Equal(0f, scores[i]);
             for (int i = 40; i < 50; i++)

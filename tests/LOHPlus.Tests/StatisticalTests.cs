@@ -39,6 +39,8 @@ namespace LOHPlus.Tests
             }
             new LohPlusStatistical().averageLocusValues(vals, coord, chr, 3000, out double[] averaged);
             Assert.True(averaged[4] < 0.001);
+            // locus 6 averages loci 3 to 9 alone: 2 * (7 * 0.001)^7 / 7!
+            Assert.Equal(1, averaged[6] / (2 * System.Math.Pow(0.007, 7) / 5040), 6);
             Assert.True(averaged[20] > 0.1);
             Assert.True(averaged[35] > 0.1);
         }
@@ -69,6 +71,13 @@ namespace LOHPlus.Tests
             model.getCopyNumberEstimate(coord, chr, 20000, theta_cluster, r_cluster, theta, r, out int[] copy_numb);
             Assert.Equal(2, copy_numb[10]);
             Assert.Equal(1, copy_numb[50]);
+
+            // the loss on a chromosome of its own: the het at the end of chromosome 1 stays out of its window
+            theta[29] = theta_cluster[29, 1];
+            for (int i = 30; i < n; i++)
+                chr[i] = "2";
+            model.getCopyNumberEstimate(coord, chr, 20000, theta_cluster, r_cluster, theta, r, out copy_numb);
+            Assert.Equal(1, copy_numb[30]);
         }
     }
 }

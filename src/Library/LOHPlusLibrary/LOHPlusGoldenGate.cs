@@ -376,7 +376,7 @@ namespace LohPlus
             {
 
                 int max_d = 0, min_d = 0;
-                for (min_d = i; min_d > 0; min_d--)
+                for (min_d = i; min_d >= 0; min_d--)
                 {
                     if ((coord[i] - coord[min_d] > window) || chr[min_d] != chr[i])
                         break;
@@ -386,7 +386,8 @@ namespace LohPlus
                     if (coord[max_d] - coord[i] > window || chr[max_d] != chr[i])
                         break;
                 }
-                if (max_d == n) max_d--;
+                min_d++;
+                max_d--;
                 for (int j = min_d; j <= max_d; j++)
                     averaged[i] += vals[j];
                 averaged[i] /= (max_d - min_d + 1);
@@ -411,7 +412,7 @@ namespace LohPlus
                 //calculate hetrate around test snp
                 double hetrate = 0;
                 int min_d = 0, max_d = 0;
-                for (min_d = i; min_d > 0; min_d--)
+                for (min_d = i; min_d >= 0; min_d--)
                 {
                     if ((coord[i] - coord[min_d] > half_window) || chr[min_d] != chr[i])
                         break;
@@ -419,13 +420,14 @@ namespace LohPlus
                 }
 
 
-                for (max_d = i; max_d < n; max_d++)
+                for (max_d = i + 1; max_d < n; max_d++)
                 {
                     if (coord[max_d] - coord[i] > half_window || chr[max_d] != chr[i])
                         break;
                     hetrate += _hetrate[max_d];
                 }
-                if (max_d == n) max_d--;
+                min_d++;
+                max_d--;
                 //propagate copy number from last snp to this if they are in the same window
                 if (pre_min_d == min_d && pre_max_d == max_d)
                 {
@@ -542,7 +544,7 @@ namespace LohPlus
             for (int i = 0; i < n; )
             {
                 int min_d = 0, max_d = 0;
-                for (min_d = i; min_d > 0; min_d--)
+                for (min_d = i; min_d >= 0; min_d--)
                 {
                     if ((coord[i] - coord[min_d] > half_window) || chr[min_d] != chr[i])
                         break;
@@ -553,7 +555,8 @@ namespace LohPlus
                     if (coord[max_d] - coord[i] > half_window || chr[max_d] != chr[i])
                         break;
                 }
-                if (max_d == n) max_d--;
+                min_d++;
+                max_d--;
                 double num_het = 0;
                 double log_prob_window = 0;
                 for (int j = min_d; j <= max_d; j++)
