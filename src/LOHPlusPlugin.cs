@@ -30,14 +30,13 @@ namespace ColumnPluginLibrary
             List<string> chromosomes = new List<string>();
             double[,] normal_statistics = new double[numberOfSnpRecords, 7];
             List<int> gt = new List<int>();
-            double[] scores = new double[numberOfSnpRecords];
+            double[] scores;
 
             for (int i = 0; i < numberOfSnpRecords; i++)
             {
                 ISNPRecord snpRecord = projectData.GetSNPRecord(i);
                 coords.Add(snpRecord.ChromosomePosition);
                 chromosomes.Add(snpRecord.Chromosome);
-                chromosomes[i] = snpRecord.Chromosome;
                 normal_statistics[i, 0] = snpRecord.ClusterPositionAA.RMean;
                 normal_statistics[i, 1] = snpRecord.ClusterPositionAA.RDev;
                 normal_statistics[i, 2] = snpRecord.ClusterPositionAB.RMean;
@@ -81,7 +80,7 @@ namespace ColumnPluginLibrary
             List<float> score_list = new List<float>();
             for (int i = 0; i < numberOfSnpRecords; i++)
             {
-                score_list.Add((float)(scores[i]));
+                score_list.Add((float)scores[i]);
             }
             return score_list;
             #endregion

@@ -116,10 +116,8 @@ namespace LohPlus
             int n = vals.GetLength(1);
             for (int i = 0; i < n; i++)
             {
-                double rgn = vals[0, i];
-                double rrn = vals[1, i];
-                vals[0, i] = grn_m * rgn + grn_b;
-                vals[1, i] = red_m * rrn + red_b;
+                vals[0, i] = grn_m * vals[0, i] + grn_b;
+                vals[1, i] = red_m * vals[1, i] + red_b;
             }
         }
 
@@ -299,10 +297,9 @@ namespace LohPlus
         public double GetLohPvalue(double normal_sig, double cond_sig)
         {
             double beta = (cond_sig - normal_sig) / (cond_sig + normal_sig);
-            double pvalue = beta / _mad;
-            pvalue = cerrf(pvalue);
-            pvalue = (pvalue > 0.5 ? 2 * (1 - pvalue) : 2 * pvalue);
-            return (pvalue);
+            double pvalue = cerrf(beta / _mad);
+            pvalue = pvalue > 0.5 ? 2 * (1 - pvalue) : 2 * pvalue;
+            return pvalue;
         }
 
         void xform(double[] vals, double a, double b)
@@ -448,14 +445,12 @@ namespace LohPlus
                     if (theta[j] < theta_cluster[j, 1])
                     {
                         n_theta = 0.5 * (theta[j] - theta_cluster[j, 0]) / (theta_cluster[j, 1] - theta_cluster[j, 0]);
-                        double temp = Math.Log(R[j] / ((1 - 2 * n_theta) * R_cluster[j, 0] + 2 * n_theta * R_cluster[j, 1]));
-                        estimate[j - min_d] = temp;
+                        estimate[j - min_d] = Math.Log(R[j] / ((1 - 2 * n_theta) * R_cluster[j, 0] + 2 * n_theta * R_cluster[j, 1]));
                     }
                     else
                     {
                         n_theta = 0.5 + 0.5 * (theta[j] - theta_cluster[j, 1]) / (theta_cluster[j, 2] - theta_cluster[j, 1]);
-                        double temp = Math.Log(R[j] / ((1 - n_theta) * 2 * R_cluster[j, 1] + 2 * (n_theta - 0.5) * R_cluster[j, 2]));
-                        estimate[j - min_d] = temp;
+                        estimate[j - min_d] = Math.Log(R[j] / ((1 - n_theta) * 2 * R_cluster[j, 1] + 2 * (n_theta - 0.5) * R_cluster[j, 2]));
                     }
                     if (double.IsNaN(n_theta) || double.IsInfinity(n_theta))
                         continue;
