@@ -552,7 +552,7 @@ namespace LohPlus
                 }
                 min_d++;
                 max_d--;
-                double num_het = 0;
+                double log_prob_hetrate = 0;
                 double log_prob_window = 0;
                 for (int j = min_d; j <= max_d; j++)
                 {
@@ -562,7 +562,7 @@ namespace LohPlus
                         if (_hetrate[j] > 0)
                         {
                             log_prob_window += Math.Log10(_errorrate);
-                            num_het += Math.Log10(_hetrate[j]);
+                            log_prob_hetrate += Math.Log10(_hetrate[j]);
                         }
                     }
                     else if (gt[j] == LohPlusStatistical.AA || gt[j] == LohPlusStatistical.BB)
@@ -570,12 +570,12 @@ namespace LohPlus
                         if (_hetrate[j] < 1)
                         {
                             log_prob_window += Math.Log10(1 - _errorrate);
-                            num_het += Math.Log10(1 - _hetrate[j]);
+                            log_prob_hetrate += Math.Log10(1 - _hetrate[j]);
                         }
                     }
                 }
 
-                scores[i] = log_prob_window - num_het;
+                scores[i] = log_prob_window - log_prob_hetrate;
                 for (int j = i; j < n; j++)
                 {
                     if ((chr[i] != chr[j]) || (coord[j] > (coord[i] + half_window / 10))) break;
